@@ -1,0 +1,5 @@
+public enum ButtonStatus {
+	None,
+	Pushed,
+	Released	
+}

@@ -1,0 +1,5 @@
+public class EntryData
+{
+	public string name;
+	public int score;
+}

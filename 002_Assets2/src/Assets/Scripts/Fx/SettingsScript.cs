@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public abstract class Settings : MonoBehaviour {
+	public abstract BackupData GetValues();
+	public abstract void SetValues (BackupData values);
+}
