@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 
-public class Spark : MonoBehaviour {
+public class SimpleSpark : MonoBehaviour {
 	
 	public int push;
 	public float delay1;
