@@ -66,7 +66,7 @@ public static class Scenes {
 		sand.transform.localScale = new Vector3(1, 0.5f, 1);
 		sand.AddComponent<BoxCollider>();
 		sand.AddComponent<sandCollider>();
-		SpriteObject("TimeSprite", 0, 0, 1, 240, 60, spriteMaterial2).transform.parent = Obj("Time", -2.4f, 1.7f, -1, "Time").transform;
+		SpriteObject("TimeSprite", 0, 0, 1, 180, 60, spriteMaterial2).transform.parent = Obj("Time", -2.4f, 1.7f, -1, "Time").transform;
 		Obj("Music", 0, 0, 0, "Music").AddComponent<AudioSource>();
 		Quad(Obj("Bar", -3.1f, 0.3f, -1, "Bar"), 0.2f, 2, null);
 		foreach (string tag in new[] { "Score", "Counter", "Level" })

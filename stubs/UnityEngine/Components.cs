@@ -49,7 +49,6 @@ namespace UnityEngine {
 				ownMaterial = true;
 				return sharedMaterial;
 			}
-			set { sharedMaterial = value; ownMaterial = true; }
 		}
 	}
 	public class MeshRenderer : Renderer { }
@@ -58,7 +57,6 @@ namespace UnityEngine {
 	}
 
 	public class Collider : Component {
-		public bool enabled = true;
 		public bool isTrigger;
 	}
 	public class BoxCollider : Collider { }

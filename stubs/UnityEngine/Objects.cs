@@ -44,7 +44,6 @@ namespace UnityEngine {
 		internal List<Component> components = new List<Component>();
 		internal bool inScene = true;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) {
 			this.name = name;
 			transform = (Transform)AddComponent(typeof(Transform));
