@@ -14,11 +14,12 @@ namespace UnityEngine {
 		public static GUISkin skin;
 		public static Matrix4x4 matrix = Matrix4x4.identity;
 		static Stack<Vector2> groups = new Stack<Vector2>();
+		// Where the innermost group starts on screen.
+		static Vector2 Offset { get { return groups.Count > 0 ? groups.Peek() : new Vector2(0, 0); } }
 
 		public static void BeginGroup(Rect position) { BeginGroup(position, ""); }
 		public static void BeginGroup(Rect position, string text) {
-			Vector2 offset = groups.Count > 0 ? groups.Peek() : new Vector2(0, 0);
-			groups.Push(new Vector2(offset.x + position.x, offset.y + position.y));
+			groups.Push(new Vector2(Offset.x + position.x, Offset.y + position.y));
 		}
 		public static void EndGroup() { groups.Pop(); }
 
@@ -38,8 +39,7 @@ namespace UnityEngine {
 		}
 
 		static Rect Draw(string kind, string text, Rect position) {
-			Vector2 offset = groups.Count > 0 ? groups.Peek() : new Vector2(0, 0);
-			Vector3 p = matrix.MultiplyPoint(new Vector3(offset.x + position.x, offset.y + position.y, 0));
+			Vector3 p = matrix.MultiplyPoint(new Vector3(Offset.x + position.x, Offset.y + position.y, 0));
 			Rect r = new Rect(p.x, p.y, position.width * matrix.scale.x, position.height * matrix.scale.y);
 			drawn.Add(new Item { kind = kind, text = text, rect = r });
 			return r;
