@@ -152,7 +152,7 @@ public class GameTests {
 	[Fact]
 	public void ClicksSelectAStoneAndSwapANeighbourOnlyIntoALine() {
 		Board.Start();
-		Board.Arrange(0, 0, 5, 0, 1, 5, 1, 2, 5);
+		Board.Arrange(0, 0, 5, 0, 1, 5, 1, 2, 5, 0, 5, 6, 0, 6, 6, 1, 0, 6);
 		Transform selection = Play.Named("StoneOverlay").transform.Find("Graphics");
 		Board.Click(3, 3);
 		Board.Click(5, 5);
@@ -162,6 +162,10 @@ public class GameTests {
 		Assert.Equal(Board.At(5, 6).y, selection.position.y, 3);
 		Assert.Equal(0, Board.Stone(5, 5).frameNumber);
 		Assert.Equal(1, Board.Stone(5, 6).frameNumber);
+		Assert.Equal(20, Board.Counter());
+		Board.Click(1, 0);
+		Board.Click(0, 7);
+		Play.Do("wait 1");
 		Assert.Equal(20, Board.Counter());
 		Board.Click(1, 2);
 		Board.Click(0, 2);
@@ -184,6 +188,12 @@ public class GameTests {
 		Assert.Contains(Engine.Objects, o => o.name == "Particles(Clone)");
 		Play.Do("move 0 0", "wait 4");
 		for (int n = 0; n < 64; n++) Assert.Equal(0.3f, Board.Stone(n / 8, n % 8).transform.localScale.x, 3);
+		// five lines laid beside the one swapped in: six in one scan
+		Board.Start();
+		Board.Arrange(Enumerable.Range(0, 15).SelectMany(i => new[] { 2 + i / 3, 4 + i % 3, 5 + i / 3 % 2 }).Concat(new[] { 0, 0, 5, 0, 1, 5, 1, 2, 5 }).ToArray());
+		Board.Click(1, 2);
+		Board.Click(0, 2);
+		Assert.True(Play.Until(() => Main.score >= 60, 3));
 	}
 
 	[Fact]

@@ -49,6 +49,12 @@ public class ToolkitTests {
 		Assert.False(renderer.enabled);
 		data.Show();
 		Assert.True(renderer.enabled);
+		GameObject empty = new GameObject("NoFrames");
+		empty.AddComponent<MeshFilter>();
+		empty.AddComponent<MeshRenderer>();
+		empty.AddComponent<SpriteData>();
+		Play.Do("wait 0.03");
+		Assert.Null(empty.GetComponent<MeshFilter>().sharedMesh);
 	}
 
 	[Fact]
@@ -66,6 +72,8 @@ public class ToolkitTests {
 		Assert.Equal(-1, data.Find("none"));
 		data.Play(data.Find("pingpong"));
 		Assert.Equal(new[] { 0, 1, 1, 2, 3, 2, 1, 1, 0, 1, 1, 2, 3 }, Frames(data, 13));
+		data.Play("pingpong");
+		Assert.Equal(new[] { 0, 1, 1, 2, 3, 2 }, Frames(data, 6));
 		data.Play("once");
 		Assert.Equal(new[] { 0, 1, 1, 2, 3, 3, 3 }, Frames(data, 7));
 		data.AddDuration(1);

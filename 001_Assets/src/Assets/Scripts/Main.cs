@@ -636,7 +636,7 @@ public class Main : MonoBehaviour {
 					}
 				}
 				int count = 0;
-				var matches = new MatchStones[5];
+				var matches = new MatchStones[matrix.Length];
 				foreach (MatchStones m in matrix) {
 					if (m == null || m.count == 0) continue;
 					bool found = false;
@@ -813,7 +813,7 @@ public class Main : MonoBehaviour {
 			stoneZoomSprite.frameNumber = stoneMatrix[index].sprite.frameNumber;
 			stoneZoomMaterial.color = new Color(0.5f, 0.5f , 0.5f, 0.7f);
 			if (stoneOverlayNumber != -1) {
-				if (index == stoneOverlayNumber+1 || index == stoneOverlayNumber-1 || index == stoneOverlayNumber+8 || index == stoneOverlayNumber-8) {
+				if (((index == stoneOverlayNumber+1 || index == stoneOverlayNumber-1) && index / 8 == stoneOverlayNumber / 8) || index == stoneOverlayNumber+8 || index == stoneOverlayNumber-8) {
 					SwapStones(stoneOverlayNumber, index);
 					int match = CheckMatch(index);
 					if (match == 0) {

@@ -51,6 +51,7 @@ public class SpriteData : MonoBehaviour {
             playingFrames = data.GetFrames();
         }
         playingAnimName = data.name;
+        playingAnimNumber = number;
         playing = true;
         duration = data.duration;
         frameStep = data.frameStep;
@@ -211,6 +212,7 @@ public class SpriteData : MonoBehaviour {
         if (releaseBuild) {
             NormalUpdate();
         } else {
+            if (sFrames == null) return;
 
             DebugUpdate();
             //Se detecta un cambio en frameName
@@ -235,6 +237,7 @@ public class SpriteData : MonoBehaviour {
         }
     }
     public void LateUpdate() {
+        if (sFrames == null) return;
         if (releaseBuild) {
             if (frameNumber != sFrameNumber) {
                 sFrameNumber = frameNumber;

@@ -29,6 +29,8 @@ public partial class Sprite : Object2D {
         }
 
         MeshFilter tFilter = (MeshFilter)gameObject.GetComponent(typeof(MeshFilter));
+        tWidth = width;
+        tHeight = height;
         tFilter.sharedMesh = Create2FacesPlane(name);
         tDeformation = deformation;
 
