@@ -6,7 +6,7 @@ public class Stone
 	public Rigidbody rigid;
 	public SpriteData sprite;
 	public GameObject collider;
-	public int scaleUp;
+	public int scaleState;
 	public bool updatePosition;
 	public bool isFalling;
 	public string ID;

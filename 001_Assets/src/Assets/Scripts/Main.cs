@@ -223,7 +223,7 @@ public class Main : MonoBehaviour {
 					break;
 				}
 				stone.sprite.frameNumber = frame;
-				stone.scaleUp = 2;
+				stone.scaleState = 2;
 				stoneMatrixEnabled[i*8+j] = true;
 				stoneMatrix[i*8+j] = stone;
 			}
@@ -389,7 +389,7 @@ public class Main : MonoBehaviour {
 		PlaySFX(sortSound);
 		sortSand.emit = true;
 		foreach (Stone stone in stoneMatrix) {
-			if (stone != null) stone.scaleUp = 6;
+			if (stone != null) stone.scaleState = 6;
 		}
 		yield return new WaitForSeconds(0.5f);
 		sortSand.emit = false;
@@ -428,7 +428,7 @@ public class Main : MonoBehaviour {
 					break;
 				}
 				stone.sprite.frameNumber = frame;
-				stone.scaleUp = 7;
+				stone.scaleState = 7;
 			}
 		}
 		busy = false;
@@ -501,11 +501,11 @@ public class Main : MonoBehaviour {
 			for (int j = 0; j < 8; j++) {
 				int num = i*8+j;
 				if (!stoneMatrixEnabled[num]) continue;
-				switch (stoneMatrix[num].scaleUp) {
+				switch (stoneMatrix[num].scaleState) {
 					case 7:
 						var s = stoneMatrix[num].trans.localScale;
 						if (s.x > stoneScale - 0.002f) {
-							stoneMatrix[num].scaleUp = -1;
+							stoneMatrix[num].scaleState = -1;
 							stoneMatrix[num].trans.localScale = scaleDown;
 						} else {
 							var y = s.z + 2.5f * Time.smoothDeltaTime;
@@ -515,7 +515,7 @@ public class Main : MonoBehaviour {
 						break;
 					case 6:
 						if (stoneMatrix[num].trans.localScale.x > stoneScale + 0.04f) {
-							stoneMatrix[num].scaleUp = 5;
+							stoneMatrix[num].scaleState = 5;
 						} else {
 							stoneMatrix[num].trans.localScale = Vector3.Lerp(stoneMatrix[num].trans.localScale, scaleUp, 4 * Time.smoothDeltaTime);
 						}
@@ -523,7 +523,7 @@ public class Main : MonoBehaviour {
 					case 5:
 						var scale = stoneMatrix[num].trans.localScale;
 						if (scale.x < 0.002f) {
-							stoneMatrix[num].scaleUp = -1;
+							stoneMatrix[num].scaleState = -1;
 							stoneMatrix[num].trans.localScale = Vector3.zero;
 						} else {
 							stoneMatrix[num].trans.localScale = Vector3.Lerp(stoneMatrix[num].trans.localScale, Vector3.zero, 6 * Time.smoothDeltaTime);
@@ -532,7 +532,7 @@ public class Main : MonoBehaviour {
 					case 4:
 						needWaiting = true;
 						if (stoneMatrix[num].trans.localScale.x < 0.2f) {
-							stoneMatrix[num].scaleUp = 3;
+							stoneMatrix[num].scaleState = 3;
 							var particle = (GameObject)GameObject.Instantiate(particlePrefab);
 							particle.transform.parent = stoneZoom.parent;
 							particle.transform.localPosition = new Vector3(j * stoneShiftX , i * -stoneShiftY, -3);
@@ -543,7 +543,7 @@ public class Main : MonoBehaviour {
 					case 3:
 						needWaiting = true;
 						if (stoneMatrix[num].trans.localScale.x < 0.005f) {
-							stoneMatrix[num].scaleUp = -1;
+							stoneMatrix[num].scaleState = -1;
 							stoneMatrix[num].trans.localPosition = new Vector3(stoneMatrix[num].trans.localPosition.x, stoneMatrix[num].trans.localPosition.y, 0);
 							stoneMatrix[num].sprite.Hide();
 							stoneMatrixEnabled[num] = false;
@@ -555,7 +555,7 @@ public class Main : MonoBehaviour {
 						break;
 					case 2:
 						if (stoneMatrix[num].trans.localScale.x > stoneScale - 0.002f) {
-							stoneMatrix[num].scaleUp = -1;
+							stoneMatrix[num].scaleState = -1;
 							stoneMatrix[num].trans.localScale = scaleDown;
 						} else {
 							stoneMatrix[num].trans.localScale = Vector3.Lerp(stoneMatrix[num].trans.localScale, scaleDown, 8 * Time.smoothDeltaTime);
@@ -566,7 +566,7 @@ public class Main : MonoBehaviour {
 						break;
 					case 0:
 						if (stoneMatrix[num].trans.localScale.x < stoneScale + 0.002f) {
-							stoneMatrix[num].scaleUp = -1;
+							stoneMatrix[num].scaleState = -1;
 							stoneMatrix[num].trans.localPosition = new Vector3(stoneMatrix[num].trans.localPosition.x, stoneMatrix[num].trans.localPosition.y, 0);
 							stoneMatrix[num].trans.localScale = scaleDown;
 						} else {
@@ -725,7 +725,7 @@ public class Main : MonoBehaviour {
 								stoneMatrix[cur] = stoneMatrix[shift];
 								stoneMatrix[cur].isFalling = true;
 								stoneMatrix[cur].updatePosition = true;
-								stoneMatrix[cur].scaleUp = -1;
+								stoneMatrix[cur].scaleState = -1;
 							}
 						} else {
 							found = true;
@@ -735,7 +735,7 @@ public class Main : MonoBehaviour {
 							stoneMatrix[cur] = PopStone();
 							stoneMatrix[cur].isFalling = true;
 							stoneMatrix[cur].updatePosition = true;
-							stoneMatrix[cur].scaleUp = -1;
+							stoneMatrix[cur].scaleState = -1;
 							stoneMatrix[cur].sprite.frameNumber = Random.Range(0, 7);
 							stoneMatrix[cur].trans.localScale = new Vector3(stoneScale, stoneScale, 1);
 							stoneMatrix[cur].trans.localPosition = new Vector3(col * stoneShiftX , rowFullness[col] * stoneShiftY, 0);
@@ -794,13 +794,13 @@ public class Main : MonoBehaviour {
 		for (int i = 0; i < 8; i++) {
 			for (int j = 0; j < 8; j++) {
 				int num = i*8+j;
-				if (stoneMatrix[num].scaleUp > 2) continue;
+				if (stoneMatrix[num].scaleState > 2) continue;
 				if (!stoneMatrix[num].updatePosition && !stoneMatrix[num].isFalling && mousePos.y > i * -stoneShiftY - 0.2115f && mousePos.y < i * -stoneShiftY + 0.2115f && mousePos.x > j*stoneShiftX - 0.23f && mousePos.x < j*stoneShiftX + 0.23f) {
 					stoneMatrix[num].trans.localPosition = new Vector3(stoneMatrix[num].trans.localPosition.x, stoneMatrix[num].trans.localPosition.y, -2);
-					stoneMatrix[num].scaleUp = 1;
+					stoneMatrix[num].scaleState = 1;
 					index = num;
-				} else if (stoneMatrix[i*8+j].scaleUp == 1) {
-					stoneMatrix[num].scaleUp = 0;
+				} else if (stoneMatrix[i*8+j].scaleState == 1) {
+					stoneMatrix[num].scaleState = 0;
 				}
 			}
 		}
@@ -980,10 +980,10 @@ public class Main : MonoBehaviour {
 	}
 		
 	void PushStone(int pos) {
-		if (!stoneMatrixEnabled[pos] || stoneMatrix[pos].scaleUp > 2) return;
+		if (!stoneMatrixEnabled[pos] || stoneMatrix[pos].scaleState > 2) return;
 		freeStonesPos++;
 		freeStones[freeStonesPos] = stoneMatrix[pos];
-		freeStones[freeStonesPos].scaleUp = 4;
+		freeStones[freeStonesPos].scaleState = 4;
 	}
 	
 	Stone PopStone() {

@@ -90,8 +90,8 @@ public partial class Sprite : Object2D {
         }
     }
 
-    private int[] creaplane(int tri1, int tri2, int len) {
-        return new int[] { tri1, tri2, len + tri2, tri1, len + tri2, len + tri1 };
+    private int[] QuadTriangles(int bottomLeft, int bottomRight, int rowLength) {
+        return new int[] { bottomLeft, bottomRight, rowLength + bottomRight, bottomLeft, rowLength + bottomRight, rowLength + bottomLeft };
     }
     private void CreateMatrix() {
         int count = 0;

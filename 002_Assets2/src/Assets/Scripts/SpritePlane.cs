@@ -11,12 +11,12 @@ public partial class Sprite {
             vertices[i] = new Vector3((uv[i].x - image.handle.x) * size.x, (uv[i].y - image.handle.y) * size.y, 0);
         }
 
-        //Front face from creaplane, back face the same triangles turned round
+        //Front face from QuadTriangles, back face the same triangles turned round
         int[] triangles = new int[tWidth * tHeight * 12];
         int count = 0;
         for (int h = 0; h < tHeight; h++) {
             for (int w = 0; w < tWidth; w++) {
-                int[] front = creaplane(h * width2 + w, h * width2 + w + 1, width2);
+                int[] front = QuadTriangles(h * width2 + w, h * width2 + w + 1, width2);
                 for (int i = 0; i < 6; i++) {
                     triangles[count + i] = front[i];
                     triangles[count + 11 - i] = front[i];

@@ -81,13 +81,13 @@ public partial class Tile : Object2D
 		image.material = tRenderer.sharedMaterial;
 		
 		if (image.Update()) 
-			tFilter.sharedMesh.vertices = UpdateVerticles();
+			tFilter.sharedMesh.vertices = UpdateVertices();
 		
 		//DEFORMAÇÂO - TILE 2D
 		if(Application.isPlaying && tDeformation != DFXMode.None)
 		{
 			_deform = DFX.GenerateDeform(tDeformation, tFxSettings, tWidth, tHeight);
-			tFilter.sharedMesh.vertices = UpdateVerticles();
+			tFilter.sharedMesh.vertices = UpdateVertices();
 		}
 		
 		if(Debug.isDebugBuild)
@@ -101,7 +101,7 @@ public partial class Tile : Object2D
 				if(tDeformation == DFXMode.None)
 				{
 					_deform = new Vector2[(tWidth + 1) * (tHeight + 1)];	
-					tFilter.sharedMesh.vertices = UpdateVerticles();
+					tFilter.sharedMesh.vertices = UpdateVertices();
 				}
 				else
 					tFxSettings = null;

@@ -28,13 +28,13 @@ public partial class Tile
 		
 		Mesh mesh = new Mesh();
 		mesh.name = name;
-		mesh.vertices = UpdateVerticles();
+		mesh.vertices = UpdateVertices();
 		mesh.uv = uv;
 		mesh.triangles = triangles;
 		return mesh;
 	}
 	
-	Vector3[] UpdateVerticles()
+	Vector3[] UpdateVertices()
 	{
 		Vector2 size = WorldSize(image);
 		int width2 = tWidth + 1;
