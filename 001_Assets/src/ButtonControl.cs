@@ -18,18 +18,18 @@ public class ButtonControl : MonoBehaviour
 
 	private void Awake()
 	{
-		GameObject part = base.transform.parent.Find("Button").gameObject;
+		GameObject part = transform.parent.Find("Button").gameObject;
 		MeshRenderer meshRenderer = (MeshRenderer)part.GetComponentInChildren(typeof(MeshRenderer));
 		this._buttonMaterial = meshRenderer.sharedMaterial;
-		this.buttonMaterial = (Material)UnityEngine.Object.Instantiate(this._buttonMaterial);
+		this.buttonMaterial = (Material)Instantiate(this._buttonMaterial);
 		meshRenderer.sharedMaterial = this.buttonMaterial;
-		part = base.transform.parent.Find("Overlay").gameObject;
+		part = transform.parent.Find("Overlay").gameObject;
 		meshRenderer = (MeshRenderer)part.GetComponentInChildren(typeof(MeshRenderer));
 		this._overlayMaterial = meshRenderer.sharedMaterial;
-		this.overlayMaterial = (Material)UnityEngine.Object.Instantiate(this._overlayMaterial);
+		this.overlayMaterial = (Material)Instantiate(this._overlayMaterial);
 		meshRenderer.sharedMaterial = this.overlayMaterial;
 		this.overlayMaterial.color = new Color(0.5f, 0.5f, 0.5f, 0f);
-		base.gameObject.AddComponent(typeof(AudioSource));
+		gameObject.AddComponent(typeof(AudioSource));
 	}
 
 	private void Update()
@@ -68,8 +68,8 @@ public class ButtonControl : MonoBehaviour
 		}
 		if (!this.stay)
 		{
-			base.audio.clip = this.mouseOverSound;
-			base.audio.Play();
+			audio.clip = this.mouseOverSound;
+			audio.Play();
 		}
 		this.stay = true;
 		this.overlayMaterial.color = Color.Lerp(this.overlayMaterial.color, new Color(0.5f, 0.5f, 0.5f, 0.5f), 4f * Time.smoothDeltaTime);

@@ -15,7 +15,7 @@ public class MatchStones
 		{
 			vector += this.positions[i];
 		}
-		return vector / (float)this.count;
+		return vector / this.count;
 	}
 
 	public void AddNewStone(int ID, Vector3 position)

@@ -203,7 +203,6 @@ public class title : MonoBehaviour {
         	doorLeft.localPosition  = Vector3.Lerp(doorLeft.localPosition,  to,                   v);
         	doorRight.localPosition = Vector3.Lerp(doorRight.localPosition, new Vector3(3.4F, 0, from.z), v);
         	
-        	AudioSource[] audios = this.audios;
             foreach (AudioSource audio in audios) {
             	if (audio.tag != "DoorAudio") {
             		audio.volume = volume;
@@ -215,7 +214,6 @@ public class title : MonoBehaviour {
         	volume += .5000F * factor * Time.smoothDeltaTime; 
         	
         	if (v >= .075F * factor) {
-   	           	audios = this.audios;
    	           	foreach (AudioSource audio in audios) {
                 	audio.volume = 1;
 	   	        }
@@ -241,7 +239,6 @@ public class title : MonoBehaviour {
         	doorLeft.localPosition  = Vector3.Lerp(doorLeft.localPosition,  to,                   v);
         	doorRight.localPosition = Vector3.Lerp(doorRight.localPosition, new Vector3(0, 0, from.z), v);
         	
-        	AudioSource[] audios = this.audios;
             foreach (AudioSource audio in audios) {
             	if (audio.tag != "DoorAudio") {
             		audio.volume = volume;
@@ -253,7 +250,6 @@ public class title : MonoBehaviour {
         	volume -= .55000F * factor * Time.smoothDeltaTime; 
 
         	if (v >= .11F * factor) {
-   	           	audios = this.audios;
    	           	foreach (AudioSource audio in audios) {
                 	if (audio.tag != "DoorAudio") {
 	                	audio.volume = 0;

@@ -799,7 +799,7 @@ public class Main : MonoBehaviour {
 					stoneMatrix[num].trans.localPosition = new Vector3(stoneMatrix[num].trans.localPosition.x, stoneMatrix[num].trans.localPosition.y, -2);
 					stoneMatrix[num].scaleState = 1;
 					index = num;
-				} else if (stoneMatrix[i*8+j].scaleState == 1) {
+				} else if (stoneMatrix[num].scaleState == 1) {
 					stoneMatrix[num].scaleState = 0;
 				}
 			}
