@@ -48,7 +48,7 @@ public class ButtonControl : MonoBehaviour
 			this.overlayMaterial.color = Color.Lerp(this.overlayMaterial.color, new Color(0.5f, 0.5f, 0.5f, 0f), 8f * Time.smoothDeltaTime * this.damp);
 			return;
 		}
-		this.buttonMaterial.color = Color.Lerp(this.buttonMaterial.color, new Color(0.5f, 0.5f, 0.5f, 1f), 8f * Time.smoothDeltaTime * this.damp);
+		this.buttonMaterial.color = Color.Lerp(this.buttonMaterial.color, Color.gray, 8f * Time.smoothDeltaTime * this.damp);
 		if (!this.stay)
 		{
 			this.overlayMaterial.color = Color.Lerp(this.overlayMaterial.color, new Color(0.5f, 0.5f, 0.5f, 0f), 8f * Time.smoothDeltaTime * this.damp);

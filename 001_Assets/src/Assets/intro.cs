@@ -30,7 +30,7 @@ using UnityEngine;
 				yield return false;
 				lerp = Mathf.Lerp (lerp, 1, Time.smoothDeltaTime);
 				if (lerp >= 0.99f) {
-					logoMaterial.color = new Color (0.5f, 0.5f, 0.5f, 1);
+					logoMaterial.color = Color.gray;
 					break;
 				}
 			}
@@ -50,7 +50,7 @@ using UnityEngine;
 				yield return false;
 				lerp = Mathf.Lerp (lerp, 1, Time.smoothDeltaTime);
 				if (lerp >= 0.99f) {
-					logoMaterial.color = new Color (0.5f, 0.5f, 0.5f, 1);
+					logoMaterial.color = Color.gray;
 					break;
 				}
 			}

@@ -342,14 +342,14 @@ public class Main : MonoBehaviour {
 		sprite.Show();
 		float scale = 0;
 		while (true) {
-			trans.localScale = Vector3.Lerp(trans.localScale, new Vector3(1, 1, 1), scale);
+			trans.localScale = Vector3.Lerp(trans.localScale, Vector3.one, scale);
 			scale += 0.1f * Time.smoothDeltaTime;
 			yield return false;
 			if (scale >= 0.03) break;
 		}
 		gameoverParticle.emit = true;
 		while (true) {
-			trans.localScale = Vector3.Lerp(trans.localScale, new Vector3(1, 1, 1), scale);
+			trans.localScale = Vector3.Lerp(trans.localScale, Vector3.one, scale);
 			scale += 0.1f * Time.smoothDeltaTime;
 			yield return false;
 			if (scale >= 0.13) break;
